@@ -12,7 +12,6 @@ namespace FlashBack.Web
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
 	using BrinoLia.ApplicationTools;
-	using BrinoLia.ApplicationTools.ADO;
 	using BrinoLia.ApplicationTools.Image;
 
 	/// <summary>

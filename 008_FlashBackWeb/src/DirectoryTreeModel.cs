@@ -38,7 +38,7 @@ namespace FlashBack.Web
 		{
 			
 			m_Lister = new DirectoryLister();
-			m_Lister.Comparer = new FileComparer(CompareBy.Time,SortOrder.Descending);
+			m_Lister.Comparer = new FileComparer(CompareBy.ModificationDate,SortOrder.Descending);
 			m_secFilter = new SecurityFileFilter(m_User, m_context);
 			// The security filter always applies. The date filter is added only for a positive
 			// m_filter, so zero or a negative value means no age limit.

@@ -37,7 +37,7 @@ namespace FlashBack.Web
 			SecurityMgr.Instance.SerializationPath = ConfigDir + @"\Credentials.xml";
 
 			// If the user repository cannot be loaded, a new one is built with an Administrator
-			// role holding Low access on "/" and an admin account.
+			// role holding Read access on "/" and an admin account.
 			try
 			{
 				
@@ -54,7 +54,7 @@ namespace FlashBack.Web
 				// Create Administrator and grant him full access.
 				Role r = SecurityMgr.Instance.AddRole( "Administrator", "System Administrator" );
 				FilePathResource res = new FilePathResource( "/" );
-				r.AddAllowRight( new Right( res, Right.AccessLevel.Low ) );
+				r.AddAllowRight( new Right( res, Right.AccessLevel.Read ) );
 
 				// Add admin account.
 				SecurityMgr.Instance.AddUser( "admin" , "password", "", "Administrator", new ExtraUserData( true ) );

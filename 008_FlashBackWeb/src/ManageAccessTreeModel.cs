@@ -233,7 +233,7 @@ namespace FlashBack.Web
 			foreach( string dirName in i_accesslist)
 			{
 				FilePathResource resource = new FilePathResource( dirName );
-				m_currentRole.AddAllowRight( new Right( resource, Right.AccessLevel.Low ) );
+				m_currentRole.AddAllowRight( new Right( resource, Right.AccessLevel.Read ) );
 			}
 
 			SecurityMgr.Instance.Serialize();	
@@ -255,7 +255,7 @@ namespace FlashBack.Web
 
 			/// list directories
 			DirectoryLister lister = new DirectoryLister();
-			lister.Comparer = new FileComparer(CompareBy.Time,SortOrder.Descending);
+			lister.Comparer = new FileComparer(CompareBy.ModificationDate,SortOrder.Descending);
 			ArrayList directories = lister.ListDirectories(directoryItem.FullDirectoryPath, 0);
 			
 			BrinoLia.ApplicationTools.DirectoryHelper dirHelper = new BrinoLia.ApplicationTools.DirectoryHelper(m_context);
@@ -310,7 +310,7 @@ namespace FlashBack.Web
 				cdirectoryItem.FullDirectoryPath = di.FullName;
 			
 				FilePathResource resource = new FilePathResource( relPath );
-				if ( m_currentRole.HasAtLeastRight( new Right( resource, Right.AccessLevel.Low ) )  )
+				if ( m_currentRole.HasAtLeastRight( new Right( resource, Right.AccessLevel.Read ) )  )
 				{
 					cdirectoryItem.IsAccesible = true;
 				}

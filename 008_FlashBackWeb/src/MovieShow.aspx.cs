@@ -39,7 +39,7 @@ namespace FlashBack.Web
 			{
 				string originalsDir = m_dirHelper.CreateOriginalPath(album_path);
 				
-				m_Lister.Comparer = new FileComparer( CompareBy.FileName, SortOrder.Asc );
+				m_Lister.Comparer = new FileComparer( CompareBy.Name, SortOrder.Ascending );
 
 				//Create the Table instance. 
 				DataTable dt = new DataTable();
