@@ -6,6 +6,7 @@
 <form id="NavigatorForm" runat="server">
   <bl:BandsControl id="MyBands" runat="server" />
   <asp:Label id="LastModified" runat="server" />
+  <a href="LoginPage.aspx?Logout=1" target="_top">Log out</a><br />
   <asp:HyperLink id="UploadLink" runat="server" Visible="false" NavigateUrl="javascript:top.NavigateMainView('UploadPictures.aspx')">Upload pictures</asp:HyperLink>
 </form>
 </body>

@@ -50,7 +50,7 @@ namespace FlashBack.Web
 					Response.Write("<h1>JavaScvript is required to access this site!</h><br><h3>Please use turn on JavaScript support in your browser.<h3>");
 					Response.End();
 				}
-				CommonHelper.LogUserLogin(Context.User.Identity.Name, Request.UserHostName);
+				CommonHelper.LogUserLogin(Context.User.Identity.Name, Request.UserHostAddress);
 			}
 		}
 		#region Web Form Designer generated code

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
+using System.Net.Configuration;
 using System.Net.Mail;
 using System.Web;
 using BrinoLia.Security;
@@ -22,6 +23,8 @@ namespace BrinoLia.ApplicationTools.Mail
 		private string m_OriginatorName;
 		private string m_OriginatorEmail;
 		private string m_SiteUrl;
+		private SmtpDeliveryMethod m_Delivery;
+		private string m_PickupDirectory;
 		private ArrayList m_Recipients = new ArrayList();
 
 		/// <summary>
@@ -34,6 +37,11 @@ namespace BrinoLia.ApplicationTools.Mail
 			m_OriginatorEmail = mailConfig["ORIGINATOR_EMAIL"];
 			m_SiteUrl = i_context.Request.Url.GetLeftPart(UriPartial.Authority) + i_context.Request.ApplicationPath;
 			m_Body = File.ReadAllText(i_context.Server.MapPath("~/config/" + i_templateName + ".txt"));
+			// Mono's SmtpClient reads only the network settings, so the delivery is applied here;
+			// a relative pickup folder is taken from the site folder.
+			SmtpSection smtp = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+			m_Delivery = smtp.DeliveryMethod;
+			m_PickupDirectory = Path.Combine(i_context.Request.PhysicalApplicationPath, smtp.SpecifiedPickupDirectory.PickupDirectoryLocation ?? "");
 		}
 
 		public string TemplateSubject
@@ -59,6 +67,8 @@ namespace BrinoLia.ApplicationTools.Mail
 		public void SendMail(object i_state)
 		{
 			SmtpClient client = new SmtpClient();
+			client.DeliveryMethod = m_Delivery;
+			client.PickupDirectoryLocation = m_PickupDirectory;
 			foreach (User user in m_Recipients)
 			{
 				try
