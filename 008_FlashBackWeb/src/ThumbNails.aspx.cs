@@ -65,7 +65,7 @@ namespace FlashBack.Web
 					value = 1;
 				m_thumbH = value;
 				HttpCookie hc = new HttpCookie("th", value.ToString());
-				hc.Expires = new System.DateTime(2020,1,1);
+				hc.Expires = System.DateTime.Now.AddYears(1);
 				Response.Cookies.Add(hc);
 			}
 		}
@@ -93,7 +93,7 @@ namespace FlashBack.Web
 					value = 1;
 				m_thumbW = value;
 				HttpCookie hc = new HttpCookie("tw", value.ToString());
-				hc.Expires = new System.DateTime(2020,1,1);
+				hc.Expires = System.DateTime.Now.AddYears(1);
 				Response.Cookies.Add(hc);
 			}
 		}
