@@ -30,7 +30,7 @@ namespace BrinoLia.Support.Diagnostics
 		public static Exception InitException
 		{
 			get { return m_InitException; }
-			set { m_InitException = value; }
+			internal set { m_InitException = value; }
 		}
 
 		/// <summary>
