@@ -267,6 +267,7 @@ namespace FlashBack.Web
 				HttpCookie cookie = new HttpCookie(ORG_COOKIE_NAME, "Off");
 				Response.Cookies.Set(cookie);
 			}
+			DisplaySlide(Convert.ToInt16(Previous.CommandArgument));
 		}
 
 	}
