@@ -36,6 +36,38 @@ namespace FlashBack.Tests
 		}
 
 		[Fact]
+		public void DefaultUserSectionLogsEveryVisitorInAndOpensItsAlbum()
+		{
+			string config = Path.Combine(m_Site.Site, "web.config");
+			string original = File.ReadAllText(config);
+			try
+			{
+				File.WriteAllText(config, original.Replace("</flashBack>", "<defaultUser><add key=\"UserName\" value=\"bob\" />"
+					+ "<add key=\"UserPassword\" value=\"pw\" /><add key=\"DefaultAlbum\" value=\"/Trip\" /></defaultUser></flashBack>"));
+				Browser visitor = m_Site.NewBrowser();
+				for (int i = 0; !visitor.Url.EndsWith("/Default.aspx") && i != 30; i++)
+				{
+					System.Threading.Thread.Sleep(1000);
+					visitor.Get("Default.aspx");
+				}
+				Assert.Contains("PicNavigator.aspx", visitor.Page);
+				visitor.Get("Welcome.aspx");
+				Assert.EndsWith("/ThumbNails.aspx?path=/Trip", visitor.Url);
+			}
+			finally
+			{
+				File.WriteAllText(config, original);
+			}
+			Browser stranger = m_Site.NewBrowser();
+			for (int i = 0; !stranger.Url.Contains("LoginPage.aspx") && i != 30; i++)
+			{
+				System.Threading.Thread.Sleep(1000);
+				stranger.Get("Default.aspx");
+			}
+			Assert.Contains("LoginPage.aspx?ReturnUrl=", stranger.Url);
+		}
+
+		[Fact]
 		public void ForgottenPasswordIsMailedToAKnownAddressOnly()
 		{
 			Browser browser = m_Site.NewBrowser();
@@ -156,6 +188,12 @@ namespace FlashBack.Tests
 			bob.Post("SlideShow.aspx?path=%2FTrip", "Next.x=1", "Next.y=1");
 			Assert.Contains("src=\"/Slides/Trip/b.jpg\"", bob.Page);
 			Assert.DoesNotContain("taken on", bob.Page);
+			bob.Post("SlideShow.aspx?path=%2FTrip", "__EVENTTARGET=UseOriginals", "UseOriginals=on");
+			Assert.Contains("src=\"/Originals/Trip/a.jpg\"", bob.Page);
+			Assert.Contains("Trip - 1 of 2", bob.Page);
+			Assert.Contains("a.jpg taken on Thu, May 06, 2004 7:08 AM", bob.Page);
+			bob.Post("SlideShow.aspx?path=%2FTrip", "__EVENTTARGET=UseOriginals");
+			Assert.Contains("src=\"/Slides/Trip/a.jpg\"", bob.Page);
 			Assert.Contains("href='/Slides/Trip/b.jpg'", bob.Get("FilmStrip.aspx?path=/Trip"));
 		}
 
@@ -271,6 +309,8 @@ namespace FlashBack.Tests
 		public void UploadPageOpens()
 		{
 			Assert.Contains("<h2>Upload pictures</h2>", m_Site.Login("admin", "password").Get("UploadPictures.aspx"));
+			string trace = File.ReadAllText(Path.Combine(m_Site.Site, "App_Data/trace.log"));
+			Assert.True(trace.LastIndexOf("Upload pictures selected!") > trace.IndexOf("FlashBack: Application Start"), trace);
 		}
 	}
 }
