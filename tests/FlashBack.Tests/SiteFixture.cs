@@ -59,11 +59,7 @@ namespace FlashBack.Tests
 		private void Prepare()
 		{
 			Browser admin = NewBrowser();
-			for (int i = 0; admin.Status != 200 && i != 180; i++)
-			{
-				System.Threading.Thread.Sleep(1000);
-				admin.Get("LoginPage.aspx");
-			}
+			admin.GetUntil("LoginPage.aspx", () => admin.Status == 200, 180);
 			Assert.True(admin.Status == 200, "The site did not start: " + File.ReadAllText(Path.Combine(Site, "App_Data/site.log")));
 			admin = Login("admin", "password");
 			admin.Post("ManageRoles.aspx", "newRoleName=Friends", "newRoleDescription=Friends of the family", "newRole=Add role");
@@ -160,6 +156,18 @@ namespace FlashBack.Tests
 		public string Get(string i_path)
 		{
 			return Send(i_path, null);
+		}
+
+		/// <summary>
+		/// Opens the page once a second until the condition holds or the seconds are up (the site starting or restarting).
+		/// </summary>
+		public void GetUntil(string i_path, Func<bool> i_done, int i_seconds)
+		{
+			for (int i = 0; !i_done() && i != i_seconds; i++)
+			{
+				System.Threading.Thread.Sleep(1000);
+				Get(i_path);
+			}
 		}
 
 		public string Post(string i_path, params string[] i_fields)

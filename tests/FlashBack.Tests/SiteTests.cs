@@ -45,11 +45,7 @@ namespace FlashBack.Tests
 				File.WriteAllText(config, original.Replace("</flashBack>", "<defaultUser><add key=\"UserName\" value=\"bob\" />"
 					+ "<add key=\"UserPassword\" value=\"pw\" /><add key=\"DefaultAlbum\" value=\"/Trip\" /></defaultUser></flashBack>"));
 				Browser visitor = m_Site.NewBrowser();
-				for (int i = 0; !visitor.Url.EndsWith("/Default.aspx") && i != 30; i++)
-				{
-					System.Threading.Thread.Sleep(1000);
-					visitor.Get("Default.aspx");
-				}
+				visitor.GetUntil("Default.aspx", () => visitor.Url.EndsWith("/Default.aspx"), 30);
 				Assert.Contains("PicNavigator.aspx", visitor.Page);
 				visitor.Get("Welcome.aspx");
 				Assert.EndsWith("/ThumbNails.aspx?path=/Trip", visitor.Url);
@@ -59,11 +55,7 @@ namespace FlashBack.Tests
 				File.WriteAllText(config, original);
 			}
 			Browser stranger = m_Site.NewBrowser();
-			for (int i = 0; !stranger.Url.Contains("LoginPage.aspx") && i != 30; i++)
-			{
-				System.Threading.Thread.Sleep(1000);
-				stranger.Get("Default.aspx");
-			}
+			stranger.GetUntil("Default.aspx", () => stranger.Url.Contains("LoginPage.aspx"), 30);
 			Assert.Contains("LoginPage.aspx?ReturnUrl=", stranger.Url);
 		}
 
