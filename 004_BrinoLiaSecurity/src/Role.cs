@@ -36,11 +36,12 @@ namespace BrinoLia.Security
 		{
 			// if this resource is currently specified, remove it. This way we make
 			// sure we are not ""overlapping" rols
+			// (a right on a parent folder matches too, but it is another resource and stays)
 			Right oldres = GetResourceRight(i_right.Resource);
 
 			lock (this)
 			{
-				if ( oldres != null )
+				if ( oldres != null && i_right.Matches(oldres.Resource) )
 				{
 					m_AllowRights.Remove(oldres);
 				}

@@ -54,11 +54,11 @@ namespace BrinoLia.Security
         {
             lock (this)
             {
-                FileStream fileStream = new FileStream(m_SerializationPath, FileMode.Create);
-
-                SoapFormatter formatter = new SoapFormatter();
-                formatter.Serialize(fileStream, this);
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(m_SerializationPath, FileMode.Create))
+                {
+                    SoapFormatter formatter = new SoapFormatter();
+                    formatter.Serialize(fileStream, this);
+                }
             }
         }
 
@@ -66,12 +66,12 @@ namespace BrinoLia.Security
         {
             lock (this)
             {
-                FileStream fileStream = new FileStream(m_SerializationPath, FileMode.Open);
-
-                SoapFormatter formatter = new SoapFormatter();
-                Object newObj = formatter.Deserialize(fileStream);
-                m_Instance = ((SecurityMgr)newObj);
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(m_SerializationPath, FileMode.Open))
+                {
+                    SoapFormatter formatter = new SoapFormatter();
+                    Object newObj = formatter.Deserialize(fileStream);
+                    m_Instance = ((SecurityMgr)newObj);
+                }
             }
         }
 
@@ -148,13 +148,16 @@ namespace BrinoLia.Security
         public User GetUserByName(string i_username)
         {
             i_username = i_username.ToLower();
-            foreach (User u in Users)
+            lock (this)
             {
-                if (u.Name == i_username)
+                foreach (User u in Users)
                 {
-                    return u;
-                }
+                    if (u.Name == i_username)
+                    {
+                        return u;
+                    }
 
+                }
             }
             return null;
         }
@@ -162,13 +165,16 @@ namespace BrinoLia.Security
         public User GetUserByEmail(string i_useremail)
         {
             i_useremail = i_useremail.ToLower();
-            foreach (User u in Users)
+            lock (this)
             {
-                if (u.Email == i_useremail)
+                foreach (User u in Users)
                 {
-                    return u;
-                }
+                    if (u.Email == i_useremail)
+                    {
+                        return u;
+                    }
 
+                }
             }
             return null;
         }
