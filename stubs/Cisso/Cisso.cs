@@ -144,6 +144,11 @@ namespace Cisso
 		{
 			m_Current++;
 		}
+
+		public void Close()
+		{
+			m_Rows.Clear();
+		}
 	}
 
 	public class Fields

@@ -75,6 +75,10 @@ namespace FlashBack.Tests
 			Assert.Equal(Path.Combine(catalog, "Beach 2004", "sunset.jpg"), found.FullName.Replace('\\', '/'));
 			query.Query("nothing");
 			Assert.Empty(query.FileList);
+			query = new IXQuery(catalog);
+			query.Columns = "DateTaken, directory, filename";
+			query.Query("beach sunset");
+			Assert.Single(query.FileList);
 			Assert.Throws<COMException>(() => new IXQuery(Path.Combine(catalog, "missing")).Query("beach"));
 		}
 

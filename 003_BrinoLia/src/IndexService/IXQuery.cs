@@ -152,24 +152,51 @@ namespace BrinoLia.IndexService
 			// Wrap it to manipulate via reflection
 			COMDispWrapper rs = new COMDispWrapper(recordset);
 
-			// Loop throug the results
-			while( ! (bool)(rs.GetProperty("EOF")) )
+			try
 			{
-				// Get the fields collection
-				object fields = rs.GetProperty("Fields");
-
-				// Wrap it too
-				COMDispWrapper oFields = new COMDispWrapper(fields);
-
-				// Get the number of returned fields
-				int count = (int)oFields.GetProperty("Count");
-
-				// The first time, we create the columns in the Datatable
-				if (first)
+				// Loop throug the results
+				while( ! (bool)(rs.GetProperty("EOF")) )
 				{
-					// Columns come only from the first record, and one whose name or Value is null
-					// gets no column, which can leave later fields out of step with the column
-					// positions.
+					// Get the fields collection
+					object fields = rs.GetProperty("Fields");
+
+					// Wrap it too
+					COMDispWrapper oFields = new COMDispWrapper(fields);
+
+					// Get the number of returned fields
+					int count = (int)oFields.GetProperty("Count");
+
+					// The first time, we create the columns in the Datatable
+					if (first)
+					{
+						// Columns come only from the first record; a field whose Value is empty there
+						// (null or DBNull) gets an object column, so later fields keep their positions.
+						for(int i=0; i<count; i++)
+						{
+							// Get the field item in the collection
+							object oField = oFields.GetProperty("item", i);
+
+							// Wrap it too
+							COMDispWrapper field = new COMDispWrapper(oField);
+
+							// Get the name and type
+							object name = field.GetProperty("Name");
+							object val = field.GetProperty("Value");
+
+							if (name != null)
+							{
+								// The column type follows the first record's value, so a later value
+								// of another type may fail to store.
+								m_ResultTable.Columns.Add(new System.Data.DataColumn( (string)name, (val == null || val is DBNull) ? typeof(object) : val.GetType()) );
+							}
+						}
+					}
+					first = false;
+
+					// Add a new row to the Datatable
+					System.Data.DataRow oRow = m_ResultTable.NewRow();
+
+					// Loop through the fields
 					for(int i=0; i<count; i++)
 					{
 						// Get the field item in the collection
@@ -178,46 +205,25 @@ namespace BrinoLia.IndexService
 						// Wrap it too
 						COMDispWrapper field = new COMDispWrapper(oField);
 
-						// Get the name and type
 						object name = field.GetProperty("Name");
 						object val = field.GetProperty("Value");
 
-						if (name != null && val != null)
-						{
-							// The column type follows the first record's value, so a later value
-							// of another type may fail to store.
-							m_ResultTable.Columns.Add(new System.Data.DataColumn( (string)name, val.GetType()) );
-						}
+						// Values are written by position, not by name, so they depend on columns and
+						// fields keeping the same order.
+						oRow[i] = val;
 					}
+					// Add the row to the Datatable
+					m_ResultTable.Rows.Add(oRow);
+
+					// Progress to the next item
+					rs.CallMethod("MoveNext", new object[0]);
 				}
-				first = false;
-
-				// Add a new row to the Datatable
-				System.Data.DataRow oRow = m_ResultTable.NewRow();
-
-				// Loop through the fields
-				for(int i=0; i<count; i++)
-				{
-					// Get the field item in the collection
-					object oField = oFields.GetProperty("item", i);
-
-					// Wrap it too
-					COMDispWrapper field = new COMDispWrapper(oField);
-
-					object name = field.GetProperty("Name");
-					object val = field.GetProperty("Value");
-
-					// Values are written by position, not by name, so they depend on columns and
-					// fields keeping the same order.
-					oRow[i] = val;
-				}
-				// Add the row to the Datatable
-				m_ResultTable.Rows.Add(oRow);
-
-				// Progress to the next item
-				rs.CallMethod("MoveNext", new object[0]);
 			}
-
+			finally
+			{
+				// Release the recordset and its query resources.
+				rs.CallMethod("Close", new object[0]);
+			}
 
 			// Return the results was a DataTable
 			return m_ResultTable;
