@@ -76,10 +76,17 @@ namespace BrinoLia.IISHelper
             }
 
             // Every record of the file is loaded into memory before any filtering is applied.
-            while (!l_log.AtEndOfLog())
+            try
             {
-                l_log.ReadLogRecord();
-                rc.Add(new LogEntry(l_log));
+                while (!l_log.AtEndOfLog())
+                {
+                    l_log.ReadLogRecord();
+                    rc.Add(new LogEntry(l_log));
+                }
+            }
+            finally
+            {
+                l_log.CloseLogFiles(IISLog.IOMode.ForReading);
             }
 
             //Apply the filter and return the collection

@@ -49,6 +49,15 @@ namespace IISLog
 			}
 		}
 
+		/// <summary>
+		/// The file was read whole and closed at open; this lets its records go.
+		/// </summary>
+		public void CloseLogFiles(IOMode i_mode)
+		{
+			m_Records.Clear();
+			m_Next = 0;
+		}
+
 		public bool AtEndOfLog()
 		{
 			return m_Next >= m_Records.Count;
