@@ -169,13 +169,15 @@ namespace BrinoLia.WebControls.TreeControl
 			// Only expanded nodes are stored, each as id to 1; collapsed and unknown nodes are
 			// simply absent.
 			m_Root.GetControlState(ctrlState);
-			return ctrlState;
+			// The WebControl's own state (style, css class, attributes) is kept beside it.
+			return new Pair(base.SaveViewState(), ctrlState);
 		}
 		protected override void LoadViewState(object savedState) 
 		{
 			// Replaces the table wholesale; it must be loaded before OnLoad builds the nodes,
 			// since each node reads its state in its constructor.
-			m_ExpandedNodes = (Hashtable)savedState;
+			base.LoadViewState(((Pair)savedState).First);
+			m_ExpandedNodes = (Hashtable)((Pair)savedState).Second;
 		}
 		protected override void OnLoad(EventArgs e)
 		{
