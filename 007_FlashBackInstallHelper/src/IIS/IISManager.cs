@@ -28,12 +28,12 @@ namespace FlashBack.InstallHelper.IIS
         public static void CreateVirtualDirectory(string i_Name, string i_PhPath)
         {
             DirectoryEntry root = new DirectoryEntry("IIS://" + mServer + mRootSubPath);
+            DirectoryEntry newVDir = null;
 
             try
             {
                 // refresh the directory cache; necessary because metabase is updated at runtime
                 root.RefreshCache();
-                DirectoryEntry newVDir;
 
                 // find the virtual directory, or create it if it does not exist
                 try
@@ -50,7 +50,7 @@ namespace FlashBack.InstallHelper.IIS
                 }
 
                 // set its properties
-                newVDir.Properties["Path"].Insert(0, i_PhPath);
+                newVDir.Properties["Path"].Value = i_PhPath;
 
                 // commit changes
                 newVDir.CommitChanges();
@@ -68,14 +68,17 @@ namespace FlashBack.InstallHelper.IIS
                 // A second commit persists the application settings made by AppCreate.
                 newVDir.CommitChanges();
                 root.CommitChanges();
-
-                newVDir.Close();
-                root.Close();
             }
             catch (Exception e)
             {
                 // Rethrowing this way resets the stack trace; callers only log the message.
                 throw e;
+            }
+            finally
+            {
+                if (newVDir != null)
+                    newVDir.Close();
+                root.Close();
             }
         }
 
@@ -83,6 +86,7 @@ namespace FlashBack.InstallHelper.IIS
         public static void DeleteVirtualDirectory(string i_name)
         {
             DirectoryEntry root = new DirectoryEntry("IIS://" + mServer + mRootSubPath);
+            DirectoryEntry oldVDir = null;
 
             try
             {
@@ -91,7 +95,7 @@ namespace FlashBack.InstallHelper.IIS
 
                 // Throws if the directory does not exist, which surfaces to the uninstaller as a
                 // logged message.
-                DirectoryEntry oldVDir = root.Children.Find(i_name, root.SchemaClassName);
+                oldVDir = root.Children.Find(i_name, root.SchemaClassName);
 
                 // Only an entry of the virtual-directory class is removed; anything else under
                 // that name is left in place.
@@ -100,13 +104,16 @@ namespace FlashBack.InstallHelper.IIS
                     root.Children.Remove(oldVDir);
                     root.CommitChanges();
                 }
-
-                oldVDir.Close();
-                root.Close();
             }
             catch (Exception e)
             {
                 throw e;
+            }
+            finally
+            {
+                if (oldVDir != null)
+                    oldVDir.Close();
+                root.Close();
             }
         }
 	}
