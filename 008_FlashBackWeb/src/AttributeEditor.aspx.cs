@@ -99,13 +99,18 @@ namespace FlashBack.Web
 			{
 				try
 				{
-					PictureProperties pp = new PictureProperties(e.Item.Cells[2].Text);
-					ImageProperty ip =	pp.GetProperty(ImageProperty.ImagePropsIds.XPTitle);
-					e.Item.Cells[2].Text = ip.Value;
-					ip =	pp.GetProperty(ImageProperty.ImagePropsIds.XPKeywords);
-					e.Item.Cells[3].Text = ip.Value;
-					ip =	pp.GetProperty(ImageProperty.ImagePropsIds.DateTime);
-					e.Item.Cells[4].Text = ip.Value;
+					// The title cell holds the file's path until its title is read.
+					string path = e.Item.Cells[2].Text;
+					e.Item.Cells[2].Text = "N/A";
+					using (PictureProperties pp = new PictureProperties(path))
+					{
+						ImageProperty ip =	pp.GetProperty(ImageProperty.ImagePropsIds.XPTitle);
+						e.Item.Cells[2].Text = ip.Value;
+						ip =	pp.GetProperty(ImageProperty.ImagePropsIds.XPKeywords);
+						e.Item.Cells[3].Text = ip.Value;
+						ip =	pp.GetProperty(ImageProperty.ImagePropsIds.DateTime);
+						e.Item.Cells[4].Text = ip.Value;
+					}
 				}
 				catch
 				{

@@ -76,7 +76,7 @@ namespace FlashBack.Web
 					return;
 				}
 
-				ApplicationLog.WriteTrace( "User account repository created. Created Administrator account - un:admin pw:password." );
+				ApplicationLog.WriteTrace( "User account repository created. Created Administrator account - un:admin." );
 				
 			}
 

@@ -115,7 +115,7 @@ namespace FlashBack.Web
 			}
 			
 			DataTable dataTable = new DataTable();
-			dataTable.Columns.Add(new DataColumn("Date/Time (Local)", typeof(DateTime)));
+			dataTable.Columns.Add(new DataColumn("Date/Time (Local)", typeof(string)));
 			dataTable.Columns.Add(new DataColumn ("Resource",       typeof(string)));
 			dataTable.Columns.Add(new DataColumn ("Status", typeof(string)));
 			dataTable.Columns.Add(new DataColumn ("Time Taken", typeof(string)));

@@ -39,6 +39,11 @@ namespace FlashBack.Web
 			{
 				// On the first request the role arrives through the session. It is then kept in
 				// ViewState, so postbacks keep editing the same role even if the session changes.
+				if ( Session["Role to Edit"] == null)
+				{
+					Response.Write( "This page can not be requested directly!" );
+					Response.End();
+				}
 				currRole = Session["Role to Edit"].ToString();
 				ViewState["Role to Edit"] = currRole;
 			}

@@ -96,9 +96,13 @@ namespace FlashBack.Web
 
 		public void GetAllowedAccess()
 		{
-			// The callback is static on TreeNode, so it is set immediately before each traversal.
-			TreeNode.m_traverseCallback = new TraverseCallback(TraverseHandler);
-			TreeNode.Traverse(this.Owner.RootNode);
+			// The callback is static on TreeNode, so it is set and used under one lock: a
+			// concurrent request can't swap it between the two.
+			lock (typeof(TreeNode))
+			{
+				TreeNode.m_traverseCallback = new TraverseCallback(TraverseHandler);
+				TreeNode.Traverse(this.Owner.RootNode);
+			}
 		}
 
 		#region properties

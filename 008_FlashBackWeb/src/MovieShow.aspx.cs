@@ -54,7 +54,7 @@ namespace FlashBack.Web
 
 				string moviesDir = Server.MapPath(originalsDir);
 				ArrayList files = IsInsideOriginals(moviesDir) ? m_Lister.ListFiles(moviesDir,0) : new ArrayList();
-				title.Text = (album_path + " - " + files.Count + " movies").Replace("/", " > ");
+				title.Text = (HttpUtility.HtmlEncode(album_path) + " - " + files.Count + " movies").Replace("/", " > ");
 
 				foreach(System.IO.FileInfo file in files)
 				{
@@ -91,7 +91,7 @@ namespace FlashBack.Web
 				SelectMovieInternal();
 
 			}
-			m_download = "DetailList.aspx?path=" + album_path;
+			m_download = "DetailList.aspx?path=" + HttpUtility.UrlEncode(album_path);
 		}
 		#region Web Form Designer generated code
 		private void Page_Init(object sender, System.EventArgs e)
@@ -138,7 +138,7 @@ namespace FlashBack.Web
 				return;
 			}
 
-			if (m_Selected.IndexOf(".MOV") != -1)
+			if (m_Selected.ToUpper().IndexOf(".MOV") != -1)
 			{
 				m_PlayerRendering = "<embed 'viewer' bgcolor='#FFFFCC' width='400' autoplay='false' enablejavascript='true' TARGET='MYSELF' src='";
 				m_PlayerRendering += m_Selected;

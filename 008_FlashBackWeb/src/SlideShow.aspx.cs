@@ -181,10 +181,11 @@ namespace FlashBack.Web
 					filePath = m_dirHelper.SL2OG(new_source);
 					filePath = Server.MapPath( filePath );
 				}
-				PictureProperties pic = new PictureProperties( filePath );
-				ImageProperty dt	 = pic.GetProperty( ImageProperty.ImagePropsIds.DateTaken );
-				Picturename.Text += " taken on " + dt.ToDateTime().ToString( "ddd, MMM dd, yyyy h:mm tt" );
-				pic.Dispose();
+				using (PictureProperties pic = new PictureProperties( filePath ))
+				{
+					ImageProperty dt	 = pic.GetProperty( ImageProperty.ImagePropsIds.DateTaken );
+					Picturename.Text += " taken on " + dt.ToDateTime().ToString( "ddd, MMM dd, yyyy h:mm tt" );
+				}
 			}
 			catch {}
 

@@ -48,11 +48,13 @@ namespace FlashBack.Web
 				if (m_thumbH == -1)
 				{
 					HttpCookie hc = Request.Cookies["th"];
-					if (hc == null)
+					int val;
+					if (hc == null || !Int32.TryParse(hc.Value, out val))
 						return 4;
-					int val = Convert.ToInt16(hc.Value);
 					if (val > 50)
 						m_thumbH = 50;
+					else if (val < 1)
+						m_thumbH = 1;
 					else m_thumbH = val;
 				}
 				return m_thumbH;
@@ -76,11 +78,13 @@ namespace FlashBack.Web
 				if (m_thumbW == -1)
 				{
 					HttpCookie hc = Request.Cookies["tw"];
-					if (hc == null)
+					int val;
+					if (hc == null || !Int32.TryParse(hc.Value, out val))
 						return 4;
-					int val = Convert.ToInt16(hc.Value);
 					if (val > 20)
 						m_thumbW = 20;
+					else if (val < 1)
+						m_thumbW = 1;
 					else m_thumbW = val;
 				}
 				return m_thumbW;
@@ -311,7 +315,7 @@ namespace FlashBack.Web
 			i_c.Controls.Clear();
 			slideDiv.Controls.Add(hl);
 			hl.Controls.Add(img);
-			i_c.Controls.Add(hl);
+			i_c.Controls.Add(slideDiv);
 		}
 
 		protected void ChangePageIndex(Object Sender, DataGridPageChangedEventArgs e) 

@@ -37,7 +37,7 @@ namespace FlashBack.Web
 			}
 			else 			
 			{
-				link.Attributes["href"] = "ThumbNails.aspx?path=" + m_Directory;
+				link.Attributes["href"] = "ThumbNails.aspx?path=" + HttpUtility.UrlEncode(m_Directory);
 			}
 			link.InnerText = " " + m_Name;
 			link.Attributes["class"] = "fakeAnchor";

@@ -21,6 +21,8 @@ namespace FlashBack.Tests
 			Assert.Contains("Administrator", repository);
 			Assert.Contains("admin", repository);
 			Assert.Contains("PicNavigator.aspx", m_Site.Login("admin", "password").Page);
+			string[] trace = File.ReadAllLines(Path.Combine(m_Site.Site, "App_Data/trace.log"));
+			Assert.DoesNotContain("password", Array.Find(trace, line => line.Contains("Created Administrator account")));
 		}
 
 		[Fact]
@@ -142,6 +144,9 @@ namespace FlashBack.Tests
 			bob.Post("ThumbNails.aspx?path=%2FTrip", "left.x=1", "left.y=1");
 			Assert.Equal("3", bob.Cookies.GetCookies(new Uri(bob.Url))["tw"].Value);
 			Assert.Contains("<td colspan=\"3\">", bob.Get("ThumbNails.aspx?path=%2FTrip"));
+			bob.Cookies.Add(new System.Net.Cookie("th", "0", "/", "127.0.0.1"));
+			bob.Cookies.Add(new System.Net.Cookie("tw", "wide", "/", "127.0.0.1"));
+			Assert.Contains("src=\"/Thumbnails/Trip/a.jpg\"", bob.Get("ThumbNails.aspx?path=%2FTrip"));
 			foreach (string album in new string[] { "%2FSecret", "%2FTrip%2F..%2FSecret" })
 			{
 				bob.Get("ThumbNails.aspx?path=" + album);
@@ -196,6 +201,7 @@ namespace FlashBack.Tests
 			Assert.Contains("Movies - 1 movies", page);
 			Assert.Contains(">clip.avi</a>", page);
 			Assert.Contains("/Originals/Movies/clip.avi'>", page);
+			Assert.Contains("Fish &amp; Chips - 0 movies", m_Site.Login("admin", "password").Get("MovieShow.aspx?path=%2FFish%20%26%20Chips"));
 		}
 
 		[Fact]
@@ -249,6 +255,15 @@ namespace FlashBack.Tests
 			Assert.Matches("Path=\"/Originals/Trip\"><input id=\"acb_\\d+\" type=\"checkbox\" name=\"acb_\\d+\" checked=\"checked\"", admin.Page);
 			Assert.DoesNotMatch("Path=\"/Originals/Secret\"><input [^>]*checked", admin.Page);
 			Assert.Contains("/originals/trip/", File.ReadAllText(Path.Combine(m_Site.Site, "config/Credentials.xml")));
+
+			// A right on an album and one on its sub-album are both kept.
+			admin.Post("ManageRoles.aspx", "newRoleName=Family", "newRole=Add role");
+			admin.Post("ManageRoles.aspx", "__EVENTTARGET=" + admin.Find(@"Family</td>.*?__doPostBack\(&#39;(RolesGrid\$ctl\d+\$access)"));
+			string beach = admin.Find("Path=\"/Originals/2004/Beach Day\"><input id=\"(acb_\\d+)\"");
+			admin.Post("ManageAccess.aspx", "__EVENTTARGET=" + beach, beach + "=on");
+			string year = admin.Find("Path=\"/Originals/2004\"><input id=\"(acb_\\d+)\"");
+			admin.Post("ManageAccess.aspx", "__EVENTTARGET=" + year, year + "=on", beach + "=on");
+			Assert.Matches("Path=\"/Originals/2004\"><input [^>]*checked", admin.Page);
 		}
 
 		[Fact]
