@@ -1,10 +1,10 @@
 #!/usr/bin/env bash
 # Starts the FlashBack site on http://127.0.0.1:$PORT (default 8080) with fastcgi-mono-server4
 # (on $FCGI_PORT, default 9090) behind nginx, and stops both when it ends (Ctrl-C).
-# SITE_DIR is the site folder, by default 008_FlashBackWeb of this checkout, built.
+# SITE_DIR is the site folder, by default FlashBack.Web of this checkout, built.
 set -eu
 top=$(cd "$(dirname "$0")" && pwd)
-site=$(cd "${SITE_DIR:-$top/008_FlashBackWeb}" && pwd)
+site=$(cd "${SITE_DIR:-$top/FlashBack.Web}" && pwd)
 port=${PORT:-8080}
 fcgi=${FCGI_PORT:-9090}
 data=$site/App_Data

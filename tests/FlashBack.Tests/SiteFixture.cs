@@ -27,7 +27,7 @@ namespace FlashBack.Tests
 			while (!File.Exists(Path.Combine(root, "start-site.sh")))
 				root = Path.GetDirectoryName(root);
 			Site = Path.Combine(Path.GetTempPath(), "flashback-" + Guid.NewGuid().ToString("N"));
-			Copy(Path.Combine(root, "008_FlashBackWeb"), Site);
+			Copy(Path.Combine(root, "FlashBack.Web"), Site);
 			foreach (string tree in new string[] { "Originals", "Thumbnails", "Slides" })
 			{
 				Picture(tree, "Trip/a.jpg", "sample.jpg");
