@@ -213,7 +213,7 @@ namespace BrinoLia.DirectoryMgr
         }
 
         #region Properties
-        public int Filter1
+        public int Filter
         {
             get
             {

@@ -14,7 +14,7 @@ namespace BrinoLia.Security
 		internal User(string i_name, string i_password, string i_email, Role i_role, object i_extraData)
 		{
 			m_Name = i_name.ToLower();
-			m_Password = EcryptPassword(i_password);
+			m_Password = EncryptPassword(i_password);
 			m_Role = i_role;
 			m_Email = i_email.ToLower();
 			m_ExtraData = i_extraData;
@@ -22,7 +22,7 @@ namespace BrinoLia.Security
 
 		internal bool ValidatePassword(string i_password)
 		{
-			if ( m_Password == EcryptPassword(i_password) )
+			if ( m_Password == EncryptPassword(i_password) )
 			{
 				return true;
 			}
@@ -30,7 +30,7 @@ namespace BrinoLia.Security
 			return false;
 		}
 
-		private string EcryptPassword(string i_password)
+		private string EncryptPassword(string i_password)
 		{
 			return i_password;
 		}
@@ -84,7 +84,7 @@ namespace BrinoLia.Security
 			}
 			set
 			{
-				m_Password = EcryptPassword(value);
+				m_Password = EncryptPassword(value);
 			}
 		}
 

@@ -55,7 +55,7 @@ namespace BrinoLia.WebControls.TreeControl
 		/// pre-incremented, so the root created in InitControl (counter still 0 then) keeps id 0
 		/// only until renumbered.
 		/// </summary>
-		public int GenereteNodeID()
+		public int GenerateNodeID()
 		{
 			return ++m_LastChildID;
 		}

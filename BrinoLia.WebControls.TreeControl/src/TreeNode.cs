@@ -49,7 +49,7 @@ namespace BrinoLia.WebControls.TreeControl
 
 			if (MyTreeControl != null)
 			{
-				m_NodeID = MyTreeControl.GenereteNodeID();
+				m_NodeID = MyTreeControl.GenerateNodeID();
 				m_NodeState = MyTreeControl.GetNodeState(m_NodeID);
 
 				// Nodes with no saved state open by default while shallower than AutoExpandLevel;
@@ -229,7 +229,7 @@ namespace BrinoLia.WebControls.TreeControl
 
 		#endregion
 
-		#region public properperties
+		#region public properties
 		public bool Expanded
 		{
 			// State -1 (unknown) and 0 both read as collapsed.
@@ -244,7 +244,7 @@ namespace BrinoLia.WebControls.TreeControl
 		}
 		#endregion
 	
-		#region protected properperties
+		#region protected properties
 
 		protected int NodeLevel
 		{
@@ -321,7 +321,7 @@ namespace BrinoLia.WebControls.TreeControl
 	
 		public void NormalizeChildIds()
 		{
-			m_NodeID = MyTreeControl.GenereteNodeID();
+			m_NodeID = MyTreeControl.GenerateNodeID();
 			if (m_NodeList != null)
 				foreach(TreeNode node in m_NodeList)
 					node.NormalizeChildIds();

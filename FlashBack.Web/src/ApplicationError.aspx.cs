@@ -23,10 +23,10 @@ namespace FlashBack.Web
 		{
 			// retrieve the error description
 			// Get Last Error from the Server
-			object first = Application["LastError"];
-			if (first is Exception)
+			object lastError = Application["LastError"];
+			if (lastError is Exception)
 			{
-				LastException = (Exception)first;
+				LastException = (Exception)lastError;
 				// get the inner most exception
 				while (LastException.InnerException != null)
 					LastException = LastException.InnerException;

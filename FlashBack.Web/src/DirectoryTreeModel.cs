@@ -34,7 +34,7 @@ namespace FlashBack.Web
 		/// so SetFilter must be called before this. If the path does not exist, the root node gets
 		/// no item.
 		/// </summary>
-		public void BuildModel(TreeNode l)
+		public void BuildModel(TreeNode i_root)
 		{
 			
 			m_Lister = new DirectoryLister();
@@ -46,8 +46,8 @@ namespace FlashBack.Web
 			/// add date filtering if required
 			if ( m_filter > 0)
 			{
-				DateFilter dt = new DateFilter(m_filter);
-				m_Lister.AddFilter(new IncludeFilter(dt.DateFilterInclude));
+				DateFilter dateFilter = new DateFilter(m_filter);
+				m_Lister.AddFilter(new IncludeFilter(dateFilter.DateFilterInclude));
 			}
 			DirectoryInfo di = new DirectoryInfo(path);
 			if (!di.Exists)
@@ -56,30 +56,30 @@ namespace FlashBack.Web
 			///  create root item.
 			DirectoryItem rootItem = new DirectoryItem();
 			rootItem.FullDirectoryPath = path;
-			l.nodeItem = rootItem;
+			i_root.nodeItem = rootItem;
 
-			AddChildNodes(l);
+			AddChildNodes(i_root);
 		}
 
-		public void SetPath(string p)
+		public void SetPath(string i_path)
 		{
-			path = p;
+			path = i_path;
 		}
 
-		public void SetFilter( int f)
+		public void SetFilter( int i_days)
 		{
-			m_filter = f;
+			m_filter = i_days;
 		}
 
-		public void AddChildNodes(TreeNode l)
+		public void AddChildNodes(TreeNode i_node)
 		{
 			
 			// Collapsed nodes stay unpopulated, and the recursion below stops at the first
 			// collapsed node.
-			if ( !l.Expanded)
+			if ( !i_node.Expanded)
 				return; 
 			
-			DirectoryItem directoryItem = (DirectoryItem) l.nodeItem;
+			DirectoryItem directoryItem = (DirectoryItem) i_node.nodeItem;
 
 
 		 	ArrayList directories = new ArrayList(m_Lister.ListDirectories(directoryItem.FullDirectoryPath, 0));
@@ -158,10 +158,10 @@ namespace FlashBack.Web
 					cdirectoryItem.IsNew = true;
 
 					
-				TreeNode tempNode = new TreeNode(l);
+				TreeNode tempNode = new TreeNode(i_node);
 				tempNode.nodeItem = cdirectoryItem;
 				tempNode.HasChildren = childrenAvailable;
-				l.AddChild(tempNode);
+				i_node.AddChild(tempNode);
 				AddChildNodes(tempNode);
 			}
 		}

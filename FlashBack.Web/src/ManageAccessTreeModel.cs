@@ -17,7 +17,7 @@ namespace FlashBack.Web
 	{
 		private string m_Directory;
 		private string m_Name;
-		private bool m_Accesible;
+		private bool m_Accessible;
 		private bool m_Checked = false;
 		private bool m_Public;
 		private string m_FullPath;
@@ -27,19 +27,19 @@ namespace FlashBack.Web
 		public override void Render(System.Web.UI.ControlCollection i_context)
 		{
 		
-			System.Web.UI.WebControls.Label lab1 = new System.Web.UI.WebControls.Label();
-			lab1.Text = " ";
-			i_context.Add(lab1);
+			System.Web.UI.WebControls.Label spacer = new System.Web.UI.WebControls.Label();
+			spacer.Text = " ";
+			i_context.Add(spacer);
 
-			System.Web.UI.WebControls.Label l1 = new System.Web.UI.WebControls.Label();
-			l1.Text = " " +m_Name;
-			l1.Style.Add("font-family","Verdana");
-			l1.Style.Add("font-size","9pt");
+			System.Web.UI.WebControls.Label nameLabel = new System.Web.UI.WebControls.Label();
+			nameLabel.Text = " " +m_Name;
+			nameLabel.Style.Add("font-family","Verdana");
+			nameLabel.Style.Add("font-size","9pt");
 			
 			// The checkbox is shown only under the root (ai null) or under a parent the role
 			// cannot access. Below an accessible parent, no box is drawn.
 			AccessItem ai = (AccessItem) this.Owner.ParentNode.nodeItem;
-			if ( ai == null || ai.IsAccesible == false)
+			if ( ai == null || ai.IsAccessible == false)
 			{
 				System.Web.UI.WebControls.CheckBox cb = new System.Web.UI.WebControls.CheckBox();
 				cb.Checked = true;
@@ -52,26 +52,26 @@ namespace FlashBack.Web
 			
 				// The box reflects the role's current right. Names without access are shown in
 				// red.
-				if ( m_Accesible)
+				if ( m_Accessible)
 					this.Checked = true;
 				else
-					l1.Style.Add("color","red");
+					nameLabel.Style.Add("color","red");
 				cb.Checked = this.Checked;
 				i_context.Add(cb);
 			}
 
-			System.Web.UI.WebControls.Image l = new System.Web.UI.WebControls.Image();
+			System.Web.UI.WebControls.Image icon = new System.Web.UI.WebControls.Image();
 			if(m_Directory.IndexOf("Movie")!=-1)
-				l.ImageUrl = "images/movie.gif";
+				icon.ImageUrl = "images/movie.gif";
 			else if (this.IsPublic)
-				l.ImageUrl = "images/bo.gif";
+				icon.ImageUrl = "images/bo.gif";
 			else if (this.Owner.Expanded)
-				l.ImageUrl = "images/Camera.gif";
+				icon.ImageUrl = "images/Camera.gif";
 			else
-				l.ImageUrl = "images/Camera.gif";
-			i_context.Add(l);
+				icon.ImageUrl = "images/Camera.gif";
+			i_context.Add(icon);
 
-			i_context.Add(l1);
+			i_context.Add(nameLabel);
 
 		}
 
@@ -135,15 +135,15 @@ namespace FlashBack.Web
 
 
 
-		public bool IsAccesible
+		public bool IsAccessible
 		{
 			get 
 			{
-				return m_Accesible;
+				return m_Accessible;
 			}
 			set
 			{
-				m_Accesible = value;
+				m_Accessible = value;
 			}
 		}
 
@@ -199,9 +199,9 @@ namespace FlashBack.Web
 		{
 		}
 		
-		public void BuildModel(TreeNode l)
+		public void BuildModel(TreeNode i_root)
 		{
-			m_rootNode = l;
+			m_rootNode = i_root;
 			DirectoryInfo di = new DirectoryInfo(path);
 			if (!di.Exists)
 				return;
@@ -209,12 +209,12 @@ namespace FlashBack.Web
 			///  create root item.
 			AccessItem rootItem = new AccessItem();
 			rootItem.FullDirectoryPath = path;
-			l.nodeItem = rootItem;
-			AddChildNodes(l);
+			i_root.nodeItem = rootItem;
+			AddChildNodes(i_root);
 		}
-		public void SetPath(string p)
+		public void SetPath(string i_path)
 		{
-			path = p;
+			path = i_path;
 		}
 		public void SetRole(string i_Role)
 		{
@@ -223,9 +223,9 @@ namespace FlashBack.Web
 				throw new ArgumentException("Invalid Role name was provided");
 		}
 
-		public void SetContext(HttpContext i_c)
+		public void SetContext(HttpContext i_context)
 		{
-			m_context = i_c;
+			m_context = i_context;
 		}
 
 		public void SetAccessRights(ArrayList i_accesslist)
@@ -248,14 +248,14 @@ namespace FlashBack.Web
 
 
 
-		public void AddChildNodes(TreeNode l)
+		public void AddChildNodes(TreeNode i_node)
 		{
 			
-			if ( !l.Expanded)
+			if ( !i_node.Expanded)
 				return; 
 			
 			/// get the item for this node
-			AccessItem directoryItem = (AccessItem) l.nodeItem;
+			AccessItem directoryItem = (AccessItem) i_node.nodeItem;
 
 			/// list directories
 			DirectoryLister lister = new DirectoryLister();
@@ -316,10 +316,10 @@ namespace FlashBack.Web
 				FilePathResource resource = new FilePathResource( relPath );
 				if ( m_currentRole.HasAtLeastRight( new Right( resource, Right.AccessLevel.Read ) )  )
 				{
-					cdirectoryItem.IsAccesible = true;
+					cdirectoryItem.IsAccessible = true;
 				}
 
-				TreeNode tempNode = new TreeNode(l);
+				TreeNode tempNode = new TreeNode(i_node);
 				tempNode.nodeItem = cdirectoryItem;
 				
 				if ( childCount > 0)	
@@ -327,7 +327,7 @@ namespace FlashBack.Web
 
 
 			
-				l.AddChild(tempNode);
+				i_node.AddChild(tempNode);
 				AddChildNodes(tempNode);
 			}
 		

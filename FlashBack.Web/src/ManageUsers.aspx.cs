@@ -167,12 +167,12 @@ namespace FlashBack.Web
             {
                 // get current role
                 TableCell c = e.Item.Cells[3];
-                string i_user = e.Item.Cells[0].Text;
-                User user = SecurityMgr.Instance.GetUserByName (i_user);
+                string userName = e.Item.Cells[0].Text;
+                User user = SecurityMgr.Instance.GetUserByName (userName);
 				if (user == null)
 				{
 					e.Item.Cells[0].Text = e.Item.Cells[0].Text + " (user has been deleted)";
-					ApplicationLog.WriteError("Unable to find user by name. User: " + i_user);
+					ApplicationLog.WriteError("Unable to find user by name. User: " + userName);
 				}
 
                 // if last admin - make role static text
@@ -189,7 +189,7 @@ namespace FlashBack.Web
                     DropDownList userRoleList = new DropDownList();
                     userRoleList.CssClass = "searchInput";
                     userRoleList.DataSource = m_RoleList;
-                    userRoleList.Attributes["User"]=i_user;
+                    userRoleList.Attributes["User"]=userName;
                     userRoleList.AutoPostBack = true;
                     userRoleList.SelectedIndexChanged += new EventHandler(OnUserRoleChanged);
                     userRoleList.DataBind();

@@ -30,9 +30,9 @@ namespace FlashBack.Web
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			// Put user code to initialize the page here
-			Initialze();
+			Initialize();
 		}
-		protected virtual void Initialze(){
+		protected virtual void Initialize(){
 			if (m_cacheModel)
 			{
 				b.TreeModel = GetTreeModel();

@@ -38,7 +38,7 @@ namespace FlashBack.Web
 				numFolders	= numPics.ToString();
 				modifiedOn	= DirectoryHelper.GetLastModifiedTime(Server.MapPath(dirHelper.CreateOriginalPath("\\")));
 				LastModified.Text = "<br><br>" + numFiles + " Pictures in " + numFolders + " albums<br>Last modified on " + modifiedOn.ToLongDateString();
-				LastModified.Text += "<br>Version " + VersionManager.ApplcationVersion;
+				LastModified.Text += "<br>Version " + VersionManager.ApplicationVersion;
 
 				LastModified.CssClass = "searchBody";
 			}

@@ -23,7 +23,7 @@ namespace FlashBack.Web
 		/// <summary>
 		/// Creates and initialized the tree structure
 		/// </summary>
-		protected override void Initialze()
+		protected override void Initialize()
 		{
 			// see if we cache the tree model...
 			if ( m_cacheModel)  {

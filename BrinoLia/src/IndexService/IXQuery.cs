@@ -35,7 +35,7 @@ namespace BrinoLia.IndexService
 			get { return m_Query.Columns; }
 			set { m_Query.Columns = value; }
 		}
-		public string QieryString
+		public string QueryString
 		{
 			get { return m_Query.Query; }
 			set { m_Query.Query = value; }
@@ -116,9 +116,9 @@ namespace BrinoLia.IndexService
 			m_Query.SetQueryFromURL(i_url);
 		}
 
-		public System.Data.DataTable Query(string i_qureyString)
+		public System.Data.DataTable Query(string i_queryString)
 		{
-			m_Query.Query = i_qureyString;
+			m_Query.Query = i_queryString;
 			return this.Query();
 		}
 

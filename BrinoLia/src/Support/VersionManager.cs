@@ -2,7 +2,7 @@ namespace BrinoLia.Support
 {
 	public class VersionManager
 	{
-		public static string ApplcationVersion
+		public static string ApplicationVersion
 		{
 			get { return typeof(VersionManager).Assembly.GetName().Version.ToString(); }
 		}
