@@ -220,7 +220,7 @@ namespace BrinoLia.WebControls.TreeControl
 
 			foreach (TreeNode node in i_root.m_NodeList)
 			{
-				m_traverseCallback((TreeNode)node);
+				m_traverseCallback(node);
 				Traverse(node);
 			}
 

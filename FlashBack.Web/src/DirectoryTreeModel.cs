@@ -116,7 +116,7 @@ namespace FlashBack.Web
 				bool childrenAvailable = false;
 				// Access is checked again per entry. A directory the user may not see still gets a
 				// node, but with no count suffix and no children flag.
-				m_secFilter.SecurityFileFilterInclude((FileSystemInfo) directories[i], null, ref include);
+				m_secFilter.SecurityFileFilterInclude(di, null, ref include);
 					
 				
 				if ( include)

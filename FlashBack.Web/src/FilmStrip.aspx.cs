@@ -52,8 +52,7 @@ namespace FlashBack.Web
 		protected override void BindToControl(DataTable i_dt)
 		{
 					
-			DataView whiteListView = new DataView(i_dt);
-			PictureGrid.DataSource = whiteListView;
+			PictureGrid.DataSource = new DataView(i_dt);
 			PictureGrid.DataBind();
 		}
 

@@ -122,7 +122,7 @@ namespace FlashBack.Web
 
 		public void SelectMovie(Object sender, CommandEventArgs e)
 		{
-			m_Selected = e.CommandName.ToString();
+			m_Selected = e.CommandName;
 			SelectMovieInternal();
 		}
 

@@ -240,7 +240,7 @@ namespace FlashBack.Web
 				Slide_Show.ToolTip = "Click here to start a slide show";
 			}
 			
-			string	next = Previous.CommandArgument.ToString();
+			string	next = Previous.CommandArgument;
 			int		slide_pointer = Convert.ToInt16(next);
 			DisplaySlide(slide_pointer);
 		}

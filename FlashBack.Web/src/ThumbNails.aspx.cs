@@ -265,7 +265,6 @@ namespace FlashBack.Web
 		{
 			if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem)
 			{
-				Image img = new Image();
 				for(int i = 0; i != e.Item.Cells.Count; i++)
 					ReplaceCellContent(e.Item.Cells[i]);
 			}

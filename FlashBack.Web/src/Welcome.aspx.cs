@@ -32,10 +32,8 @@ namespace FlashBack.Web
 				string					numFiles, numFolders;
 				DateTime				modifiedOn;
 
-				int	numPics = dirHelper.GetNumPictures();
-				numFiles	= numPics.ToString();
-				numPics		= dirHelper.GetNumFolders();
-				numFolders	= numPics.ToString();
+				numFiles	= dirHelper.GetNumPictures().ToString();
+				numFolders	= dirHelper.GetNumFolders().ToString();
 				modifiedOn	= DirectoryHelper.GetLastModifiedTime(Server.MapPath(dirHelper.CreateOriginalPath("\\")));
 				LastModified.Text = "<br><br>" + numFiles + " Pictures in " + numFolders + " albums<br>Last modified on " + modifiedOn.ToLongDateString();
 				LastModified.Text += "<br>Version " + VersionManager.ApplicationVersion;

@@ -27,10 +27,10 @@ namespace FlashBack.Web
 		{
 			// see if we cache the tree model...
 			if ( m_cacheModel)  {
-				MyTree.TreeModel = (ITreeControlModel)this.GetTreeModel();
+				MyTree.TreeModel = this.GetTreeModel();
 			}
 			else {
-				MyTree.TreeModel = (ITreeControlModel)this.CreateTreeModel();
+				MyTree.TreeModel = this.CreateTreeModel();
 			}
 
 			MyTree.AutoExpandLevel = 100;

@@ -22,7 +22,7 @@ namespace BrinoLia.IndexService
 			{
                 // Reads INDEX_CATALOG from the flashBack/directories config section.
                 System.Collections.Specialized.NameValueCollection section = (System.Collections.Specialized.NameValueCollection) System.Configuration.ConfigurationSettings.GetConfig("flashBack/directories");
-                return (string)section["INDEX_CATALOG"];
+                return section["INDEX_CATALOG"];
 			}
 		}
 		public string Catalog
@@ -205,7 +205,6 @@ namespace BrinoLia.IndexService
 						// Wrap it too
 						COMDispWrapper field = new COMDispWrapper(oField);
 
-						object name = field.GetProperty("Name");
 						object val = field.GetProperty("Value");
 
 						// Values are written by position, not by name, so they depend on columns and
