@@ -264,10 +264,10 @@ namespace BrinoLia.Security
                     throw new ArgumentException("Add Role failed! Role with this name already exists", i_name);
                 }
 
-                Role u = new Role(i_name, i_description);
-                Roles.Add(u);
+                Role role = new Role(i_name, i_description);
+                Roles.Add(role);
 
-                return u;
+                return role;
             }
         }
 
